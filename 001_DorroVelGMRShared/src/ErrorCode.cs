@@ -18,6 +18,7 @@ namespace DorroVel.GMR.Shared
         UserNotFound,
         AliasAlreadyExists,
         InvalidRegistrationData,
+        LoginFailed,
 
         // Raffle errors.
         TicketAlreadyClaimed = 20,
@@ -28,6 +29,21 @@ namespace DorroVel.GMR.Shared
         NoActiveRaffle,
         NoCurrentRaffle,
         RaffleIsActive,
-        NoTicketToDraw
+        NoTicketToDraw,
+
+        // Technical errors.
+        TechnicalError = 30,
+        ConnectionError,
+        TimeOut,
+
+        // Ad errors.
+        AdCannotBeSeen = 40,
+
+        // Registration refusals.
+        U17IsNotAllowed = 50,
+        U15IsNotAllowed,
+        EmailAlreadyUsed,
+        PhoneNumberAlreadyUsed,
+        PasswordAlreadyUsed
     }
 }

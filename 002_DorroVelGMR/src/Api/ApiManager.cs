@@ -193,21 +193,21 @@ namespace DorroVel.GMR.Api
                     }
 
                     // Unauthorized is checked before the body, so a 401 always maps to
-                    // ErrorCode.Unauthorized whatever its content.
+                    // ErrorCode.UserNotLogued whatever its content.
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                     {
-                        throw new CodifiedException(ErrorCode.Unauthorized);
+                        throw new CodifiedException(ErrorCode.UserNotLogued);
                     }
 
                     byte code;
                     // A body that is a bare number from 0 to 255 becomes that error code; any
-                    // other body, such as text or "300", falls through to None.
+                    // other body, such as text or "300", falls through to UnknowError.
                     if (byte.TryParse(result, out code))
                     {
                         throw new CodifiedException((ErrorCode)code);
                     }
 
-                    throw new CodifiedException(ErrorCode.None);
+                    throw new CodifiedException(ErrorCode.UnknowError);
                 }
             }
             catch (CodifiedException)
@@ -218,7 +218,7 @@ namespace DorroVel.GMR.Api
             catch (Exception ex)
             {
                 // make it codified
-                throw new CodifiedException(ErrorCode.None);
+                throw new CodifiedException(ErrorCode.UnknowError);
             }
         }
 
@@ -256,7 +256,7 @@ namespace DorroVel.GMR.Api
 
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                     {
-                        throw new CodifiedException(ErrorCode.Unauthorized);
+                        throw new CodifiedException(ErrorCode.UserNotLogued);
                     }
 
                     byte code;
@@ -265,7 +265,7 @@ namespace DorroVel.GMR.Api
                         throw new CodifiedException((ErrorCode)code);
                     }
 
-                    throw new CodifiedException(ErrorCode.None);
+                    throw new CodifiedException(ErrorCode.UnknowError);
                 }
             }
             catch (CodifiedException)
@@ -276,7 +276,7 @@ namespace DorroVel.GMR.Api
             catch (Exception ex)
             {
                 // make it codified
-                throw new CodifiedException(ErrorCode.None);
+                throw new CodifiedException(ErrorCode.UnknowError);
             }
         }
 
@@ -311,7 +311,7 @@ namespace DorroVel.GMR.Api
 
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                     {
-                        throw new CodifiedException(ErrorCode.Unauthorized);
+                        throw new CodifiedException(ErrorCode.UserNotLogued);
                     }
 
                     byte code;
@@ -320,7 +320,7 @@ namespace DorroVel.GMR.Api
                         throw new CodifiedException((ErrorCode)code);
                     }
 
-                    throw new CodifiedException(ErrorCode.None);
+                    throw new CodifiedException(ErrorCode.UnknowError);
                 }
             }
             catch (CodifiedException)
@@ -331,7 +331,7 @@ namespace DorroVel.GMR.Api
             catch (Exception ex)
             {
                 // make it codified
-                throw new CodifiedException(ErrorCode.None);
+                throw new CodifiedException(ErrorCode.UnknowError);
             }
         }
 
@@ -368,7 +368,7 @@ namespace DorroVel.GMR.Api
 
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                     {
-                        throw new CodifiedException(ErrorCode.Unauthorized);
+                        throw new CodifiedException(ErrorCode.UserNotLogued);
                     }
 
                     byte code;
@@ -377,7 +377,7 @@ namespace DorroVel.GMR.Api
                         throw new CodifiedException((ErrorCode)code);
                     }
 
-                    throw new CodifiedException(ErrorCode.None);
+                    throw new CodifiedException(ErrorCode.UnknowError);
                 }
             }
             catch (CodifiedException)
@@ -388,7 +388,7 @@ namespace DorroVel.GMR.Api
             catch (Exception ex)
             {
                 // make it codified
-                throw new CodifiedException(ErrorCode.None);
+                throw new CodifiedException(ErrorCode.UnknowError);
             }
         }
         #endregion
