@@ -18,7 +18,7 @@ namespace DorroVel.GMR.Api
     {
         #region Singleton
 
-        private const string ApiUrl = "https://raffle-api.example/api/";
+        private static readonly string ApiUrl = Environment.GetEnvironmentVariable("GMR_API_URL") ?? "https://raffle-api.example/api/";
 
         private string _token;
         private static ApiManager _instance;
