@@ -55,6 +55,8 @@ namespace DorroVel.GMR {
 				if (result) {
 					var loginResult = await ApiManager.Instance.Login(aliasInput.Text, pswdInput.Text);
 					if (loginResult) {
+						SettingsHelper.UserAlias = aliasInput.Text;
+						SettingsHelper.UserPassword = pswdInput.Text;
 						var intent = new Intent(Application.Context, typeof(MainActivity));
 						intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
 						this.StartActivity(intent);

@@ -39,7 +39,7 @@ namespace DorroVel.GMR
                 ServerStateDto serverState = await ApiManager.Instance.RetrieveServerState();
 
                 if (serverState.TipListUpdate != null)
-                    SettingsHelper.TipsLocalUpdate = serverState.TipListUpdate.Value;
+                    SettingsHelper.TipsServerUpdate = serverState.TipListUpdate.Value;
 
                 if (!string.IsNullOrWhiteSpace(serverState.LandingMessage))
                     Toast.MakeText(Application.Context, serverState.LandingMessage, ToastLength.Long).Show();
