@@ -165,7 +165,7 @@ namespace Android.App
                 if (name == null) return;
                 var label = (view as TextView)?.Text;
                 if (string.IsNullOrEmpty(label)) label = (view as TextView)?.Hint == null ? "" : "(" + ((TextView)view).Hint + ")";
-                text.WriteLine("  " + name + ": " + label + (view.Enabled ? "" : " [disabled]")
+                text.WriteLine("  " + name + ":" + (label == "" ? "" : " " + label) + (view.Enabled ? "" : " [disabled]")
                     + (view.Visibility == ViewStates.Visible ? "" : " [hidden]"));
             }
             foreach (var view in Top?.ContentView?.Tree() ?? Enumerable.Empty<View>()) Print(view);

@@ -30,33 +30,34 @@ namespace RaffleServer
 
         class Raffle
         {
-            public DateTime EndDate;
+            public DateTime StartDate = DateTime.UtcNow;
             public float Gain;
             public List<User> Tickets = new List<User>();
             public List<DrawDto> Draws = new List<DrawDto>();
 
-            public RaffleDto ToDto() => new RaffleDto
+            public RaffleDto ToDto(DateTime endDate) => new RaffleDto
             {
-                Gain = Gain, TicketCount = Tickets.Count, EndDate = EndDate, IsActive = DateTime.UtcNow < EndDate, Draws = Draws
+                Gain = Gain, TicketCount = Tickets.Count, EndDate = endDate, IsActive = DateTime.UtcNow < endDate, Draws = Draws
             };
         }
 
         readonly IConfiguration settings;
-        readonly string tipsFile;
         readonly List<User> users = new List<User>();
         readonly Dictionary<string, (User User, DateTime Expiration)> tokens = new Dictionary<string, (User, DateTime)>();
         Raffle current, last;
 
-        RaffleApi(IConfiguration settings, string tipsFile)
-        {
-            this.settings = settings;
-            this.tipsFile = tipsFile;
-        }
+        RaffleApi(IConfiguration settings) => this.settings = settings;
+
+        string TipsFile => Path.Combine(AppContext.BaseDirectory, settings["TipsFile"]);
+
+        /// <summary>A raffle lasts RaffleMinutes as the setting is now, so a new length applies to the
+        /// current raffle too.</summary>
+        DateTime EndDate(Raffle raffle) => raffle.StartDate.AddMinutes(settings.GetValue<double>("RaffleMinutes"));
 
         public static WebApplication Create(string[] args)
         {
             var app = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory }).Build();
-            var api = new RaffleApi(app.Configuration, Path.Combine(AppContext.BaseDirectory, app.Configuration["TipsFile"]));
+            var api = new RaffleApi(app.Configuration);
             app.MapGet("/api/ServerState/Current", () => api.Handle(null, _ => api.ServerState()));
             app.MapGet("/api/ServerState/Tips", (string langKey) => api.Handle(null, _ => api.Tips(langKey)));
             app.MapPost("/api/Authentification/Authenticate", (AuthentificationDto dto) => api.Handle(null, _ => api.Authenticate(dto)));
@@ -64,8 +65,8 @@ namespace RaffleServer
             app.MapGet("/api/User/Infos", (HttpContext http) => api.Handle(http, api.Infos));
             app.MapPost("/api/User/Sponsor", (HttpContext http, UserInfoDto dto) => api.Handle(http, user => user.Referral = api.Find(dto.Referral).Alias));
             app.MapPost("/api/User/Paypal", (HttpContext http, UserInfoDto dto) => api.Handle(http, user => user.Paypal = dto.Paypal));
-            app.MapGet("/api/Raffle/Current", (HttpContext http) => api.Handle(http, _ => api.current.ToDto()));
-            app.MapGet("/api/Raffle/Last", (HttpContext http) => api.Handle(http, _ => (api.last ?? throw new CodifiedException(ErrorCode.NoCurrentRaffle)).ToDto()));
+            app.MapGet("/api/Raffle/Current", (HttpContext http) => api.Handle(http, _ => api.current.ToDto(api.EndDate(api.current))));
+            app.MapGet("/api/Raffle/Last", (HttpContext http) => api.Handle(http, _ => (api.last ?? throw new CodifiedException(ErrorCode.NoCurrentRaffle)).ToDto(api.EndDate(api.last))));
             app.MapGet("/api/Ticket/Claim", (HttpContext http) => api.Handle(http, api.Claim));
             return app;
         }
@@ -100,7 +101,7 @@ namespace RaffleServer
         /// next raffle opens.</summary>
         void UpdateRaffle()
         {
-            if (current != null && DateTime.UtcNow < current.EndDate) return;
+            if (current != null && DateTime.UtcNow < EndDate(current)) return;
             if (current?.Tickets.Count > 0)
             {
                 var number = RandomNumberGenerator.GetInt32(current.Tickets.Count);
@@ -108,7 +109,7 @@ namespace RaffleServer
                 current.Draws.Add(new DrawDto { TicketNumber = number + 1, UserId = winner.Id, UserAlias = winner.Alias, UserPaypal = winner.Paypal });
                 last = current;
             }
-            current = new Raffle { EndDate = DateTime.UtcNow.AddMinutes(settings.GetValue<double>("RaffleMinutes")) };
+            current = new Raffle();
         }
 
         ServerStateDto ServerState() => new ServerStateDto
@@ -117,12 +118,12 @@ namespace RaffleServer
             MinClientVersion = settings.GetValue<float?>("MinClientVersion"),
             LandingMessage = settings["LandingMessage"],
             IsInMaintenance = settings.GetValue<bool>("Maintenance"),
-            TipListUpdate = File.GetLastWriteTimeUtc(tipsFile),
+            TipListUpdate = File.GetLastWriteTimeUtc(TipsFile),
         };
 
         List<TipDto> Tips(string langKey)
         {
-            var tips = JsonSerializer.Deserialize<Dictionary<string, List<TipDto>>>(File.ReadAllText(tipsFile));
+            var tips = JsonSerializer.Deserialize<Dictionary<string, List<TipDto>>>(File.ReadAllText(TipsFile));
             return tips.TryGetValue(langKey ?? "", out var list) ? list : new List<TipDto>();
         }
 
@@ -165,7 +166,7 @@ namespace RaffleServer
         ClaimDto Claim(User user)
         {
             var now = DateTime.UtcNow;
-            if (now >= current.EndDate) throw new CodifiedException(ErrorCode.NoActiveRaffle);
+            if (now >= EndDate(current)) throw new CodifiedException(ErrorCode.NoActiveRaffle);
             if (now - user.LastClaim < TimeSpan.FromMinutes(15)) throw new CodifiedException(ErrorCode.TicketAlreadyClaimed);
             current.Tickets.Add(user);
             current.Gain += settings.GetValue<float>("GainPerTicket");
