@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -93,12 +92,11 @@ namespace DorroVel.GMR.Tests
         [Fact]
         public void LastRaffleSummaryShowsTheDraw()
         {
-            Phone.NewRaffle("0.15");
-            var end = DateTime.UtcNow.AddMinutes(0.15);
+            Phone.NewRaffle("10080");
             Phone.Register();
             Phone.Do("tap claimButton");
             Phone.WaitFor("ticketsTextView: 1 ticket", onScreen: true);
-            Thread.Sleep(end - DateTime.UtcNow + TimeSpan.FromSeconds(1));
+            Phone.Set("RaffleMinutes", "0");
             Phone.Start(Phone.DataDir);
             Phone.WaitFor("dialog:", onScreen: true);
             var screen = Phone.Screen();

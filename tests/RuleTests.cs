@@ -91,6 +91,7 @@ namespace DorroVel.GMR.Tests
         public void ErrorHelperFallsBackToTheDefaultMessage()
         {
             Phone.Start();
+            Phone.WaitFor("activity: RegisterActivity");
             Assert.Equal("A technical error occurred, trying again.", ErrorHelper.GetErrorFromCode(ErrorCode.TechnicalError));
             Assert.Equal("Something went wrong, please try again later.", ErrorHelper.GetErrorFromCode(ErrorCode.LoginFailed));
         }

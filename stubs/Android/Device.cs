@@ -26,7 +26,7 @@ namespace Android.App
 
         public static TextWriter Out { get; set; } = Console.Out;
         internal static AlertDialog Dialog { get; set; }
-        public static Activity Top => stack.LastOrDefault();
+        static Activity Top => stack.LastOrDefault();
 
         /// <summary>Clears the device, loads the shared preferences of dataDir and starts the
         /// app's MainLauncher activity.</summary>
