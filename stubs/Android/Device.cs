@@ -72,9 +72,9 @@ namespace Android.App
             return true;
         }
 
-        public static void Post(Action action) => queue.Add(action);
+        internal static void Post(Action action) => queue.Add(action);
 
-        public static void Send(Action action)
+        internal static void Send(Action action)
         {
             if (Thread.CurrentThread == uiThread)
             {
