@@ -155,6 +155,8 @@ namespace Android.App
         static IEnumerable<View> Views() =>
             (Dialog?.View.Tree() ?? Enumerable.Empty<View>()).Concat(Top?.ContentView?.Tree() ?? Enumerable.Empty<View>());
 
+        static View ViewNamed(string id) => Views().FirstOrDefault(v => Name("Id", v.Id) == id);
+
         static string Screen()
         {
             var text = new StringWriter();
@@ -185,7 +187,7 @@ namespace Android.App
 
         static void Tap(string id)
         {
-            var view = Views().FirstOrDefault(v => Name("Id", v.Id) == id);
+            var view = ViewNamed(id);
             if (view != null)
             {
                 if (view.Enabled && view.Visibility == ViewStates.Visible) view.PerformClick();
@@ -199,7 +201,7 @@ namespace Android.App
 
         static void Type(string id, string text)
         {
-            if (Views().FirstOrDefault(v => Name("Id", v.Id) == id) is EditText input) input.Text = text;
+            if (ViewNamed(id) is EditText input) input.Text = text;
             else if (Preferences().FirstOrDefault(p => p.Key == id) is Android.Support.V7.Preferences.EditTextPreference preference)
                 preference.Enter(text);
             else Out.WriteLine("no text field " + id + " on screen");
@@ -211,6 +213,15 @@ namespace Android.App
             resourceClass.GetNestedType(kind)?.GetFields().FirstOrDefault(f => (int)f.GetValue(null) == id)?.Name;
 
         internal static int Id(string kind, string name) => (int)resourceClass.GetNestedType(kind).GetField(name).GetValue(null);
+
+        /// <summary>The class that a resource file's element names, by its name or its full name in
+        /// any case, among the subclasses of baseType here or in the app.</summary>
+        internal static Type ClassOf(XElement element, Type baseType, Assembly app = null)
+        {
+            var name = element.Name.LocalName;
+            return new[] { baseType.Assembly, app ?? baseType.Assembly }.SelectMany(a => a.GetTypes()).First(t => baseType.IsAssignableFrom(t)
+                && (t.Name == name || string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase)));
+        }
 
         internal static XElement ResourceFile(string folder, string name) =>
             XElement.Load(Path.Combine(AppContext.BaseDirectory, "Resources", folder, name + ".xml"));

@@ -150,9 +150,7 @@ namespace Android.Support.V7.Preferences
         {
             foreach (var element in Device.ResourceFile("xml", Device.Name("Xml", preferencesResId)).Elements())
             {
-                var name = element.Name.LocalName;
-                var type = new[] { typeof(Preference).Assembly, GetType().Assembly }.SelectMany(a => a.GetTypes()).First(t => typeof(Preference).IsAssignableFrom(t)
-                    && (t.Name == name || string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase)));
+                var type = Device.ClassOf(element, typeof(Preference), GetType().Assembly);
                 var preference = (Preference)Activator.CreateInstance(type, Application.Context, new Attributes(element));
                 if (preference is EditTextPreference edit)
                     edit.Text = Android.Preferences.SharedPreferences.Default.GetString(edit.Key, null);

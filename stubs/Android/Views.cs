@@ -76,10 +76,7 @@ namespace Android.Views
 
         static View Build(XElement element)
         {
-            var name = element.Name.LocalName;
-            var type = typeof(View).Assembly.GetTypes().First(t => typeof(View).IsAssignableFrom(t)
-                && (t.Name == name || string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase)));
-            var view = (View)Activator.CreateInstance(type);
+            var view = (View)Activator.CreateInstance(Device.ClassOf(element, typeof(View)));
             string Attribute(string attribute) => (string)element.Attribute(Device.AndroidNs + attribute);
             var id = Attribute("id");
             if (id != null) view.Id = Device.Id("Id", id.Substring(id.IndexOf('/') + 1));

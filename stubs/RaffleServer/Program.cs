@@ -127,14 +127,15 @@ namespace RaffleServer
             return tips.TryGetValue(langKey ?? "", out var list) ? list : new List<TipDto>();
         }
 
-        User Find(string alias) =>
-            users.FirstOrDefault(u => string.Equals(u.Alias, alias, StringComparison.OrdinalIgnoreCase)) ?? throw new CodifiedException(ErrorCode.UserNotFound);
+        User Named(string alias) => users.FirstOrDefault(u => string.Equals(u.Alias, alias, StringComparison.OrdinalIgnoreCase));
+
+        User Find(string alias) => Named(alias) ?? throw new CodifiedException(ErrorCode.UserNotFound);
 
         object Register(RegistrationDto dto)
         {
             if (string.IsNullOrWhiteSpace(dto.Alias) || string.IsNullOrWhiteSpace(dto.Password))
                 throw new CodifiedException(ErrorCode.InvalidRegistrationData);
-            if (users.Any(u => string.Equals(u.Alias, dto.Alias, StringComparison.OrdinalIgnoreCase)))
+            if (Named(dto.Alias) != null)
                 throw new CodifiedException(ErrorCode.AliasAlreadyExists);
             var referral = string.IsNullOrWhiteSpace(dto.Referral) ? null : Find(dto.Referral).Alias;
             users.Add(new User { Alias = dto.Alias, Password = dto.Password, Referral = referral });
