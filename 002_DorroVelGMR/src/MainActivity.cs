@@ -150,7 +150,7 @@ namespace DorroVel.GMR {
 
                 await ApiManager.Instance.Login(alias, password);
             } catch (CodifiedException ex) {
-                Toast.MakeText(Application.Context, ErrorHelper.GetErrorFromCode(ex.Code), ToastLength.Long).Show();
+                this.RunOnUiThread(() => Toast.MakeText(Application.Context, ErrorHelper.GetErrorFromCode(ex.Code), ToastLength.Long).Show());
             }
         }
 
