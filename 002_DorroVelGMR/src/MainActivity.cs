@@ -75,7 +75,7 @@ namespace DorroVel.GMR {
 
 		    _adHandler = new AdHandler();
 
-		    _adHandler.AddPrinted += this.OnAdPrinted;
+		    _adHandler.AdPrinted += this.OnAdPrinted;
             _adHandler.NoAdAvailable += this.OnNoAdAvailable;
 		}
 

@@ -9,7 +9,7 @@ namespace DorroVel.GMR.Ad
     /// </summary>
     internal class AdHandler : AdColonyInterstitialListener, IAdColonyRewardListener
     {
-        public event EventHandler AddPrinted;
+        public event EventHandler AdPrinted;
         public event EventHandler NoAdAvailable;
 
         public AdHandler()
@@ -19,11 +19,11 @@ namespace DorroVel.GMR.Ad
             AdColony.SetRewardListener(this);
         }
 
-        public void OnReward(AdColonyReward ad)
+        public void OnReward(AdColonyReward reward)
         {
             // Raising the event with no subscribers throws NullReferenceException, so subscribe
             // before any ad is requested.
-            AddPrinted(this, EventArgs.Empty);
+            AdPrinted(this, EventArgs.Empty);
         }
 
         #region Administration methods
@@ -51,9 +51,9 @@ namespace DorroVel.GMR.Ad
             ad.Show();
         }
 
-        public override void OnRequestNotFilled(AdColonyZone p0)
+        public override void OnRequestNotFilled(AdColonyZone zone)
         {
-            // Like AddPrinted, this throws when no handler is attached.
+            // Like AdPrinted, this throws when no handler is attached.
             NoAdAvailable(this, EventArgs.Empty);
         }
 
