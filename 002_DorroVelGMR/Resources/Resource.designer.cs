@@ -45,7 +45,7 @@ namespace DorroVel.GMR
 		{
 			public const int ErrorAdCannotBeSeen = 0x7f0f0000;
 			public const int ErrorConnectionError = 0x7f0f0001;
-			public const int ErrorDefaultErrorFetalFury = 0x7f0f0002;
+			public const int ErrorDefaultError = 0x7f0f0002;
 			public const int ErrorEmailAlreadyUsed = 0x7f0f0003;
 			public const int ErrorPasswordAlreadyUsed = 0x7f0f0004;
 			public const int ErrorPhoneNumberAlreadyUsed = 0x7f0f0005;
@@ -73,7 +73,7 @@ namespace DorroVel.GMR
 			public const int registerActivity_errorMessage_passwordEmpty = 0x7f0f001b;
 			public const int registerActivity_errorMessage_passwordNotMatch = 0x7f0f001c;
 			public const int registerActivity_errorMessage_passwordTooShort = 0x7f0f001d;
-			public const int UpdateAppointed = 0x7f0f001e;
+			public const int UpdateRequired = 0x7f0f001e;
 		}
 
 		public partial class Xml

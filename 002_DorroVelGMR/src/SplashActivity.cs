@@ -56,7 +56,7 @@ namespace DorroVel.GMR
                 if (serverState.MinClientVersion > _version)
                 {
                     Toast.MakeText(Application.Context,
-                                   Application.Context.Resources.GetString(Resource.String.UpdateAppointed),
+                                   Application.Context.Resources.GetString(Resource.String.UpdateRequired),
                                    ToastLength.Long).Show();
 
                     return;

@@ -31,7 +31,7 @@ namespace DorroVel.GMR.Helpers
                 case ErrorCode.PasswordAlreadyUsed:
                     return Application.Context.Resources.GetString(Resource.String.ErrorPasswordAlreadyUsed);
                 default:
-                    return Application.Context.Resources.GetString(Resource.String.ErrorDefaultErrorFetalFury);
+                    return Application.Context.Resources.GetString(Resource.String.ErrorDefaultError);
             }
         }
     }
