@@ -8,7 +8,6 @@ namespace DorroVel.GMR {
 	using Android.Content;
 	using Android.Content.PM;
 	using Android.OS;
-	using Android.Preferences;
 	using Android.Support.Design.Widget;
 	using Android.Support.V7.App;
 	using Android.Views;
@@ -81,8 +80,6 @@ namespace DorroVel.GMR {
 
         private async void RetrieveTips() {
             try {
-                var preferences = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
-
                 List<TipDto> tips;
                 var tipListServerUpdate = SettingsHelper.TipsServerUpdate;
                 var tipListLocalUpdate = SettingsHelper.TipsLocalUpdate;
@@ -98,9 +95,7 @@ namespace DorroVel.GMR {
 
                 TipHelper.RegisterTips(tips);
 
-                var ds = TimeSpan.FromSeconds(0);
-                var dd = TimeSpan.FromSeconds(15);
-                _tipTimer = new Timer(this.OnTipTick, null, ds, dd);
+                _tipTimer = new Timer(this.OnTipTick, null, TimeSpan.Zero, TimeSpan.FromSeconds(15));
             } catch (CodifiedException ex) {
                 Toast.MakeText(Application.Context, ErrorHelper.GetErrorFromCode(ex.Code), ToastLength.Long).Show();
             }
@@ -260,8 +255,8 @@ namespace DorroVel.GMR {
 		}
 
 		private void TimerTick(object state) {
-			var test = DateTime.UtcNow - _userInfos.LastClaim.Value;
-			if (test >= TimeSpan.FromMinutes(15)) {
+			var sinceLastClaim = DateTime.UtcNow - _userInfos.LastClaim.Value;
+			if (sinceLastClaim >= TimeSpan.FromMinutes(15)) {
 				_countDownTimer.Change(Timeout.Infinite, Timeout.Infinite);
 				this.RunOnUiThread(() => {
 					_claimButton.Text = Application.Context.Resources.GetString(Resource.String.mainActivity_tryAgainButton_ready);
@@ -269,7 +264,7 @@ namespace DorroVel.GMR {
 				});
 			} else {
 				this.RunOnUiThread(() => {
-					_claimButton.Text = (TimeSpan.FromTicks(TimeSpan.FromMinutes(15).Ticks - test.Ticks)).ToString("mm\\:ss");
+					_claimButton.Text = TimeSpan.FromTicks(TimeSpan.FromMinutes(15).Ticks - sinceLastClaim.Ticks).ToString("mm\\:ss");
 				});
 			}
 		}
