@@ -164,9 +164,7 @@ namespace DorroVel.GMR {
 
 		internal async Task<RaffleDto> RefreshRaffleInformations() {
 			try {
-				var raffleDto = await ApiManager.Instance.RetrieveRaffleInformations();
-
-				return raffleDto;
+				return await ApiManager.Instance.RetrieveRaffleInformations();
 			} catch (CodifiedException ex) {
 		        Toast.MakeText(Application.Context, ErrorHelper.GetErrorFromCode(ex.Code), ToastLength.Long).Show();
                 return null;
@@ -175,9 +173,7 @@ namespace DorroVel.GMR {
 
 		internal async Task<UserInfoDto> RefreshUserInformations() {
 			try {
-				var userInfoDto = await ApiManager.Instance.RetrieveUserInformations();
-
-				return userInfoDto;
+				return await ApiManager.Instance.RetrieveUserInformations();
 			} catch (CodifiedException ex) {
                 Toast.MakeText(Application.Context, ErrorHelper.GetErrorFromCode(ex.Code), ToastLength.Long).Show();
                 return null;

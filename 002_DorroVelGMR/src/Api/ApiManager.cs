@@ -41,9 +41,7 @@ namespace DorroVel.GMR.Api
         public async Task<ServerStateDto> RetrieveServerState()
         {
             // Server state is requested with no token, so it can be read before signing in.
-            var result = await RetrieveDataAsync<ServerStateDto>(ApiUrl + "ServerState/Current", null);
-
-            return result;
+            return await RetrieveDataAsync<ServerStateDto>(ApiUrl + "ServerState/Current", null);
         }
 
         public async Task<bool> Login(string alias, string password)
@@ -84,24 +82,18 @@ namespace DorroVel.GMR.Api
                 Referral = referral
             };
 
-            var result = await PostDataAsync(ApiUrl + "User/Register", auth, null);
-
-            return result;
+            return await PostDataAsync(ApiUrl + "User/Register", auth, null);
         }
 
         public async Task<UserInfoDto> RetrieveUserInformations()
         {
-            var result = await RetrieveDataAsync<UserInfoDto>(ApiUrl + "User/Infos", _token);
-
-            return result;
+            return await RetrieveDataAsync<UserInfoDto>(ApiUrl + "User/Infos", _token);
         }
 
 
         public async Task<RaffleDto> RetrieveRaffleInformations()
         {
-            var result = await RetrieveDataAsync<RaffleDto>(ApiUrl + "Raffle/Current", _token);
-
-            return result;
+            return await RetrieveDataAsync<RaffleDto>(ApiUrl + "Raffle/Current", _token);
         }
 
         public async Task<bool> UpdateReferral(string referralAlias)
@@ -112,9 +104,7 @@ namespace DorroVel.GMR.Api
                 Referral = referralAlias,
             };
 
-            var result = await PostDataAsync(ApiUrl + "User/Sponsor", dto, _token);
-
-            return result;
+            return await PostDataAsync(ApiUrl + "User/Sponsor", dto, _token);
         }
 
         public async Task<bool> UpdatePaypal(string paypal)
@@ -125,33 +115,25 @@ namespace DorroVel.GMR.Api
                 Paypal = paypal,
             };
 
-            var result = await PostDataAsync(ApiUrl + "User/Paypal", dto, _token);
-
-            return result;
+            return await PostDataAsync(ApiUrl + "User/Paypal", dto, _token);
         }
 
         public async Task<RaffleDto> RetrievePreviousRaffleInformations()
         {
-            var result = await RetrieveDataAsync<RaffleDto>(ApiUrl + "Raffle/Last", _token);
-
-            return result;
+            return await RetrieveDataAsync<RaffleDto>(ApiUrl + "Raffle/Last", _token);
         }
 
         public async Task<ClaimDto> ClaimTicket()
         {
             // Claiming a ticket is a GET that carries the current token.
-            var result = await RetrieveDataAsync<ClaimDto>(ApiUrl + "Ticket/Claim", _token);
-
-            return result;
+            return await RetrieveDataAsync<ClaimDto>(ApiUrl + "Ticket/Claim", _token);
         }
 
         public async Task<List<TipDto>> RetrieveTips(string langKey)
         {
             // The value is passed as it is, so characters that need escaping in a query reach the
             // builder unencoded.
-            var result = await RetrieveDataAsync<List<TipDto>>(ApiUrl + "ServerState/Tips", "langKey=" + langKey, _token);
-
-            return result;
+            return await RetrieveDataAsync<List<TipDto>>(ApiUrl + "ServerState/Tips", "langKey=" + langKey, _token);
         }
 
         #endregion
@@ -187,9 +169,7 @@ namespace DorroVel.GMR.Api
                     {
                         // An empty or null body deserializes to the default of T, so callers must
                         // handle a null result.
-                        var data = JsonConvert.DeserializeObject<T>(result);
-
-                        return data;
+                        return JsonConvert.DeserializeObject<T>(result);
                     }
 
                     // Unauthorized is checked before the body, so a 401 always maps to
@@ -249,9 +229,7 @@ namespace DorroVel.GMR.Api
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var data = JsonConvert.DeserializeObject<T>(result);
-
-                        return data;
+                        return JsonConvert.DeserializeObject<T>(result);
                     }
 
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -304,9 +282,7 @@ namespace DorroVel.GMR.Api
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var data = JsonConvert.DeserializeObject<T2>(result);
-
-                        return data;
+                        return JsonConvert.DeserializeObject<T2>(result);
                     }
 
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
